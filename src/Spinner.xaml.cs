@@ -160,7 +160,7 @@ namespace ZensaTro
             // When the next step would reach the limit, the top step is used, e.g. Lower 0, Upper
             // 10, delta 3, pos 8 gives 9.
             if (pos >= high_ || pos + delta >= high_) return high_ - (high_ - low_) % delta;
-            else return pos + (pos - low_) % delta;
+            else return pos - (pos - low_) % delta;
         }
 
         /// <summary>
@@ -172,13 +172,13 @@ namespace ZensaTro
             try
             {
 
-                // Each check below tests the original i, so a later match overwrites an earlier
-                // one. For example, 11 with range 0 to 10 and step 3 becomes 9.
+                // Only the first check that matches applies. For example, with range 0 to 10 and
+                // step 3, 11 becomes 9, -5 becomes 0 and 5 becomes 3.
                 double i = Convert.ToDouble(DisplayBox.Text);
 
                 if (i > UpperRange) DisplayBox.Text = (UpperRange - (UpperRange - LowerRange) % IncrememtAmount).ToString();
-                if (i < LowerRange) DisplayBox.Text = LowerRange.ToString();
-                if ((i - LowerRange) % IncrememtAmount != 0) DisplayBox.Text = GetTheNearestValue(LowerRange, UpperRange, IncrememtAmount, i).ToString();
+                else if (i < LowerRange) DisplayBox.Text = LowerRange.ToString();
+                else if ((i - LowerRange) % IncrememtAmount != 0) DisplayBox.Text = GetTheNearestValue(LowerRange, UpperRange, IncrememtAmount, i).ToString();
             }
             catch
             {
