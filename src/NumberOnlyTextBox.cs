@@ -7,12 +7,27 @@ using System.Windows.Input;
 namespace ZensaTro
 {
     /// <summary>
-    /// Blocks typed characters other than digits and the negative sign.
+    /// Blocks typed or pasted characters other than digits and the negative sign.
     /// </summary>
     [System.ComponentModel.Description("Custom Textbox to allow numerics and symbols only to be entered")]
     public class NumberOnlyTextBox : TextBox
     {
+        public NumberOnlyTextBox()
+        {
+            // Pasting does not raise OnPreviewTextInput, so pasted text is checked here.
+            DataObject.AddPastingHandler(this, OnPasting);
+        }
 
+        void OnPasting(object sender, DataObjectPastingEventArgs e)
+        {
+            string text = e.DataObject.GetData(typeof(string)) as string;
+            if (text == null) return;
+            // Each character is checked as if typed, so a pasted negative number is accepted.
+            for (int i = 0, l = text.Length; i < l; i++)
+            {
+                if (!AreAllValidNumericChars(text[i].ToString())) { e.CancelCommand(); return; }
+            }
+        }
 
         protected override void OnPreviewTextInput(TextCompositionEventArgs e)
         {

@@ -226,8 +226,10 @@ namespace ZensaTro
                             
 
                             i = UpperRange - (UpperRange - LowerRange) % IncrememtAmount;
-                            // Rewriting the text re-enters this handler with the snapped value.
+                            // Rewriting the text re-enters this handler, which commits the snapped
+                            // value and raises ValueChanged once.
                             DisplayBox.Text = i.ToString();
+                            return;
                         }
                         this.Value = i;
                         ValueChanged(this, i);
@@ -264,6 +266,8 @@ namespace ZensaTro
                     var image = new BitmapImage();
                     image.BeginInit();
                     image.StreamSource = stream;
+                    // Decodes at EndInit, before the using block disposes the stream.
+                    image.CacheOption = BitmapCacheOption.OnLoad;
                     image.EndInit();
 
                     return image;
