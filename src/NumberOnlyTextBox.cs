@@ -39,7 +39,7 @@ namespace ZensaTro
 
         bool AreAllValidNumericChars(string str)
         {
-            bool ret = true; ;
+            bool ret = true;
             // A minus typed alone is accepted at any caret position.
             if (str == NumberFormatInfo.CurrentInfo.NegativeSign) return ret;
             for (int i = 0, l = str.Length; i < l; i++)
