@@ -189,12 +189,12 @@ namespace ZensaTro
 
         private void DisplayBox_PreviewKeyDown(object sender, KeyEventArgs e)
         {
-            if (e.Key.ToString().Equals("Up"))
+            if (e.Key == Key.Up)
             {
                 // Out-of-range results are clamped by the Value callback.
                 this.Value += IncrememtAmount;
             }
-            if (e.Key.ToString().Equals("Down"))
+            if (e.Key == Key.Down)
             {
                 this.Value -= IncrememtAmount;
             }
